@@ -57,7 +57,7 @@ public class Tests
 		Session session = NewSession();
 
 		Assert.False(new Probe(session.Instrument).Execute(NewSession(false)));
-		Assert.Throws<NullReferenceException>(() => new Probe(null).Execute(session));
+		Assert.Equal("actualInstrument", Assert.Throws<NullReferenceException>(() => new Probe(null).Execute(session)).Message);
 		session.Instrument = null;
 		Assert.Throws<ArgumentNullException>(() => new Probe(new Instrument()).Execute(session));
 	}
