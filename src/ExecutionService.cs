@@ -73,8 +73,8 @@ namespace Brimerel.MIP.Reader.AscentBase.ApplicationServices
 			}
 
 			// Read from stored settings on every run, so a change applies to the next session.
-			bool LeavePlateInAfterExecution = Repository.Instance.StoredApplicationSettings.LeavePlateInAfterExecution;
-			Engine.ExecuteSession(session, LeavePlateInAfterExecution, decimal.Zero, false, false);
+			bool leavePlateInAfterExecution = Repository.Instance.StoredApplicationSettings.LeavePlateInAfterExecution;
+			Engine.ExecuteSession(session, leavePlateInAfterExecution, decimal.Zero, false, false);
 		}
 
 		protected override void HandleEngineSessionAborted(object sender, SessionAbortedEventArgs e)
