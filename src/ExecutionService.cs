@@ -33,7 +33,7 @@ namespace Brimerel.MIP.Reader.AscentBase.ApplicationServices
 		}
 		protected override void InitializePreExecutionChecker()
 		{
-			base.PreExecutionChecker = new PreExecutionChecker();
+			PreExecutionChecker = new PreExecutionChecker();
 		}
 
 		/// <summary>
@@ -126,7 +126,7 @@ namespace Brimerel.MIP.Reader.AscentBase.ApplicationServices
 
 		protected override void FillViewData(ExecutionLog log, Session session)
 		{
-			var instrumentCapability = new Brimerel.MIP.Reader.AscentBase.Domain.InstrumentCapability(session.Instrument);
+			var instrumentCapability = new InstrumentCapability(session.Instrument);
 			log.FillViewData(session, instrumentCapability);
 		}
 	}
